@@ -433,9 +433,8 @@ namespace ElriBex
                 result = double.NaN;
             }
 
-            // True is returned even when parsing failed, as long as the source type passed the
-            // check; result then stays NaN.
-            return true;
+            // False when no number was read; result then stays NaN.
+            return !double.IsNaN(result);
         }
 
         /// <summary>

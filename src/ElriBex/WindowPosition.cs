@@ -141,9 +141,7 @@ namespace ElriBex
                 }
             }
 
-            // Height and width are passed into the width and height slots of the constructor, so
-            // the stored fields come out swapped relative to the string order.
-            return new WindowPosition(left, top, height, width);
+            return new WindowPosition(left, top, width, height);
         }
     }
 }
