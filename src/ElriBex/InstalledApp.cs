@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Collections.Generic;
@@ -27,9 +28,19 @@ namespace ElriBex
             this.Name = name;
             this.ProcessName = processName;
         }
+        /// <summary>
+        /// Asks each running process named ProcessName to close its main window; false when none
+        /// runs.
+        /// </summary>
         public bool Close()
         {
-            return false;
+            bool asked = false;
+            foreach (Process process in Process.GetProcessesByName(this.ProcessName))
+            {
+                process.CloseMainWindow();
+                asked = true;
+            }
+            return asked;
         }
         public override string ToString()
         {
