@@ -19,7 +19,8 @@ namespace ElriBex
             {   return false;
             }
 
-            if (convertFromType == convertToType)
+            // A plain value passes for the nullable type that wraps it, such as Int32 for int?.
+            if (convertFromType == convertToType || convertFromType == Nullable.GetUnderlyingType(convertToType))
             {   return true;
             }
 
@@ -33,7 +34,7 @@ namespace ElriBex
             {   return true;
             }
 
-            // Only the source type is checked; the target type plays no part beyond the name match
+            // Only the source type is checked; the target type plays no part beyond the matches
             // above.
             switch (valueTypeString)
             {
@@ -48,8 +49,8 @@ namespace ElriBex
                 case "SYSTEM.UINT64":
                     break;
 
-                // Any other source type, such as Int32, Double or DateTime, is logged at
-                // production level and refused, so an already typed value does not convert.
+                // Any other source type, such as Single or Decimal, is logged at production level
+                // and refused.
                 default:
                     SquirrelsCommonLogger.WriteLine("[SQWPF] ERROR: Not handling value type " + valueTypeString + " in TryParse " + convertToType.ToString(),
                             SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Production);
@@ -124,8 +125,7 @@ namespace ElriBex
 
         public static bool TryParseBool(object value, bool defaultValue, out bool result)
         {
-            // Result holds the default on every failing path except where a parse call below has
-            // already overwritten it.
+            // Result holds the default on every failing path.
             result = defaultValue;
 
             if (value == null)
@@ -154,16 +154,22 @@ namespace ElriBex
             {
                 string valueString = value.ToString();
 
-                // Accepts "True" and "False" in any case; when this fails result is reset to
-                // false, not to the default.
-                if (bool.TryParse(valueString, out result))
-                {   return true;
+                // Accepts "True" and "False" in any case; when this fails result keeps the default.
+                bool parsed;
+                if (bool.TryParse(valueString, out parsed))
+                {   result = parsed;
+                    return true;
                 }
 
-                // "1" means true; "0" and other numbers fall through to bool.Parse, which throws
-                // and returns false.
+                // "1" means true and "0" false; other numbers fall through to bool.Parse, which
+                // throws and returns false.
                 if (valueString.ToUpperInvariant() == "1")
                 {                    result = true;
+                    return true;
+                }
+
+                if (valueString == "0")
+                {   result = false;
                     return true;
                 }
 

@@ -35,7 +35,7 @@ namespace ElriBex.Tests
         {
             bool flag;
             Assert.False(CalviRioExtendedFunctionality.TryParseBool("abc", true, out flag));
-            Assert.False(flag);
+            Assert.True(flag);
             Assert.False(CalviRioExtendedFunctionality.TryParseBool(null, true, out flag));
             Assert.True(flag);
 
@@ -75,12 +75,15 @@ namespace ElriBex.Tests
         }
 
         [Fact]
-        public void AlreadyTypedValuesAreRefused()
+        public void AlreadyTypedValuesPassAndOtherTypesAreRefused()
         {
             int number;
-            Assert.False(CalviRioExtendedFunctionality.TryParseInt(5, -1, out number));
+            Assert.True(CalviRioExtendedFunctionality.TryParseInt(5, -1, out number));
+            Assert.Equal(5, number);
             DateTime? date;
-            Assert.False(CalviRioExtendedFunctionality.TryParseDateTime(DateTime.Now, out date));
+            Assert.True(CalviRioExtendedFunctionality.TryParseDateTime(new DateTime(2020, 1, 31), out date));
+            Assert.Equal(new DateTime(2020, 1, 31), date);
+            Assert.False(CalviRioExtendedFunctionality.TryParseInt(5.5f, -1, out number));
         }
 
         [Fact]
