@@ -233,9 +233,8 @@ namespace ElriBex
             string opsysStr = System.Environment.OSVersion.Version.ToString();
             string os = "";
 
-            // Checks run in order and the first substring match wins. Any version text containing
-            // "3" matches here before the more specific checks below. A version that matches
-            // nothing is reported as "Windows 8".
+            // Checks run in order and the first substring match wins. A version that matches
+            // nothing is reported as "Windows" and its version number.
             if (opsysStr.Contains("1.04"))
             {
                 os = "Windows 1.0";
@@ -244,7 +243,7 @@ namespace ElriBex
             {
                 os = "Windows 2.0";
             }
-            else if (opsysStr.Contains("3"))
+            else if (opsysStr.StartsWith("3.0."))
             {
                 os = "Windows 3.0";
             }
@@ -308,9 +307,13 @@ namespace ElriBex
             {
                 os = "Windows 7";
             }
-            else
+            else if (opsysStr.StartsWith("6.2."))
             {
                 os = "Windows 8";
+            }
+            else
+            {
+                os = "Windows " + opsysStr;
             }
             return os;
 
@@ -328,10 +331,9 @@ namespace ElriBex
             try
             {
                 //Create the selectquery object from the query string
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
                 //Process each Mgmt object in the result
-
-                ManagementObjectCollection managementbojectCollection = searcher.Get();
+                using (ManagementObjectCollection managementbojectCollection = searcher.Get())
                 foreach (ManagementObject obj in managementbojectCollection)
                 {
                     string[] results = new string[] { string.Empty, string.Empty };
