@@ -92,6 +92,7 @@ namespace ElriBex
             {
                 SquirrelsCommonLogger.WriteLine("[SQWPF] [ICON] ERROR: Unable to delete pointer to icon bitmap. Slight memory leak.");
             }
+            bitmap.Dispose();
             return wpfBitmap;
         }
     }

@@ -273,7 +273,10 @@ namespace ElriBex
                 {
                     RegistryKey sub = regKey.OpenSubKey(subDirectory);
                     if (sub != null)
+                    {
                         needsCreate = true;
+                        sub.Close();
+                    }
                 }
                 catch
                 {
@@ -287,7 +290,10 @@ namespace ElriBex
                     {
                         RegistryKey sub = regKey.CreateSubKey(subDirectory);
                         if (sub != null)
+                        {
                             SquirrelsCommonLogger.WriteLine("[SQWPF] [REG] Created key: " + rootDirectory.ToString() + " " + subDirectory);
+                            sub.Close();
+                        }
                     }
                     catch (Exception ee)
                     {
@@ -353,6 +359,11 @@ namespace ElriBex
             {
                 SquirrelsCommonLogger.WriteLine("Unable to delete from registry (" + (RK != null ? RK.ToString() : subDirectory) + "). Exception: " + ee.Message, SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Production);
                 return false;
+            }
+            finally
+            {
+                if (RK != null)
+                    RK.Close();
             }
             return true;
         }
