@@ -271,11 +271,10 @@ namespace ElriBex
                 bool needsCreate = false;
                 try
                 {
-                    RegistryKey sub = regKey.OpenSubKey(subDirectory);
-                    if (sub != null)
+                    using (RegistryKey sub = regKey.OpenSubKey(subDirectory))
                     {
-                        needsCreate = true;
-                        sub.Close();
+                        if (sub != null)
+                            needsCreate = true;
                     }
                 }
                 catch
@@ -288,11 +287,10 @@ namespace ElriBex
                 {
                     try
                     {
-                        RegistryKey sub = regKey.CreateSubKey(subDirectory);
-                        if (sub != null)
+                        using (RegistryKey sub = regKey.CreateSubKey(subDirectory))
                         {
-                            SquirrelsCommonLogger.WriteLine("[SQWPF] [REG] Created key: " + rootDirectory.ToString() + " " + subDirectory);
-                            sub.Close();
+                            if (sub != null)
+                                SquirrelsCommonLogger.WriteLine("[SQWPF] [REG] Created key: " + rootDirectory.ToString() + " " + subDirectory);
                         }
                     }
                     catch (Exception ee)
