@@ -47,8 +47,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool ActivateProcessWindow(Process process)
         {
-            bool result = UpdateProcessWindow(process, ProcessWindowUpdate.Activate);
-            return result;
+            return UpdateProcessWindow(process, ProcessWindowUpdate.Activate);
         }
 
         /// <summary>
@@ -104,11 +103,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool GetIsProcessWindowMaximized(Process process)
         {
-            if (process != null)
-            {
-                IntPtr window = process.MainWindowHandle;
-            }
-            else
+            if (process == null)
             {
                 return false;
             }
@@ -129,11 +124,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool GetIsProcessWindowMinimized(Process process)
         {
-            if (process != null)
-            {
-                IntPtr window = process.MainWindowHandle;
-            }
-            else
+            if (process == null)
             {
                 return false;
             }
@@ -179,11 +170,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool GetIsProcessWindowTopmost(Process process)
         {
-            if (process != null)
-            {
-                IntPtr window = process.MainWindowHandle;
-            }
-            else
+            if (process == null)
             {
                 return false;
             }
@@ -333,8 +320,8 @@ namespace ElriBex
                 //Create the selectquery object from the query string
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
                 //Process each Mgmt object in the result
-                using (ManagementObjectCollection managementbojectCollection = searcher.Get())
-                foreach (ManagementObject obj in managementbojectCollection)
+                using (ManagementObjectCollection managementObjectCollection = searcher.Get())
+                foreach (ManagementObject obj in managementObjectCollection)
                 {
                     string[] results = new string[] { string.Empty, string.Empty };
                     // GetOwner fills the array with the user first and the domain second. A return
@@ -364,8 +351,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool MaximizeProcessWindow(Process process)
         {
-            bool result = UpdateProcessWindow(process, ProcessWindowUpdate.ShowMaximized);
-            return result;
+            return UpdateProcessWindow(process, ProcessWindowUpdate.ShowMaximized);
         }
 
         /// <summary>
@@ -445,7 +431,7 @@ namespace ElriBex
             {
                 // A relative mouse move of one pixel counts as user input, which wakes a monitor
                 // that has powered down.
-                Win32.mouse_event((uint)Win32.MOUSEEVENTF.MOUSEEVENTF_MOVE, 0, 1, 0, UIntPtr.Zero);
+                Win32.mouse_event(Win32.MOUSEEVENTF.MOUSEEVENTF_MOVE, 0, 1, 0, UIntPtr.Zero);
                 SquirrelsCommonLogger.WriteLine("[SQWPF] Monitor turned on", SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Verbose);
             }
             catch (Exception ee)
@@ -460,8 +446,7 @@ namespace ElriBex
         /// <returns></returns>
         public static bool RestoreProcessWindow(Process process)
         {
-            bool result = UpdateProcessWindow(process, ProcessWindowUpdate.Restore);
-            return result;
+            return UpdateProcessWindow(process, ProcessWindowUpdate.Restore);
         }
 
         /// <summary>
@@ -473,21 +458,17 @@ namespace ElriBex
         /// <returns></returns>
         public static bool SetProcessWindowTopmost(Process process, bool topmost)
         {
-            if (process != null)
-            {
-                IntPtr window = process.MainWindowHandle;
-            }
-            else
+            if (process == null)
             {
                 return false;
             }
 
             // TopMost inserts the window above all non-topmost windows. NoTopMost places it above
             // all non-topmost windows again, which clears the flag.
-            IntPtr wid = Win32.HWND.TopMost;
+            IntPtr insertAfter = Win32.HWND.TopMost;
             if (topmost == false)
             {
-                wid = Win32.HWND.NoTopMost;
+                insertAfter = Win32.HWND.NoTopMost;
             }
 
             bool result = false;
@@ -498,7 +479,7 @@ namespace ElriBex
             Win32.GetWindowRect(process.MainWindowHandle, ref originalPos);
             try
             {
-                result = Win32.SetWindowPos(process.MainWindowHandle, wid, originalPos.Left, originalPos.Top, originalPos.Right - originalPos.Left, originalPos.Bottom - originalPos.Top, Win32.SWP.SHOWWINDOW);
+                result = Win32.SetWindowPos(process.MainWindowHandle, insertAfter, originalPos.Left, originalPos.Top, originalPos.Right - originalPos.Left, originalPos.Bottom - originalPos.Top, Win32.SWP.SHOWWINDOW);
             }
             catch (Exception ee)
             {
@@ -542,33 +523,29 @@ namespace ElriBex
         /// <returns></returns>
         public static bool UpdateProcessWindow(Process process, ProcessWindowUpdate update)
         {
-            if (process != null)
-            {
-                IntPtr window = process.MainWindowHandle;
-            }
-            else
+            if (process == null)
             {
                 return false;
             }
 
             bool activate = false; // activate and ensure it's in the foreground
-            // -1 means no ShowWindow call. Only one of activate and maximize is set for any update
+            // -1 means no ShowWindow call. Only one of activate and showCommand is set for any update
             // value.
-            int maximize = -1; // show command for the window (maximize or restore)
+            int showCommand = -1; // show command for the window (maximize or restore)
             switch (update)
             {
                 case ProcessWindowUpdate.Activate:
                     activate = true;
                     break;
                 case ProcessWindowUpdate.Maximize:
-                    maximize = Win32.SW_MAXIMIZE;
+                    showCommand = Win32.SW_MAXIMIZE;
                     break;
                 case ProcessWindowUpdate.ShowMaximized:
-                    maximize = Win32.SW_MAXIMIZE;
+                    showCommand = Win32.SW_MAXIMIZE;
                     break;
                 case ProcessWindowUpdate.Restore:
                     // 9 is the ShowWindow command that restores a minimized or maximized window.
-                    maximize = 9; // SW_RESTORE
+                    showCommand = 9; // SW_RESTORE
                     break;
                 default:
                     return false;
@@ -586,13 +563,13 @@ namespace ElriBex
                     SquirrelsCommonLogger.WriteLine("[SQWPF] ERROR: Unable to activate process window.  Exception: " + ee.Message);
                 }
             }
-            if (maximize > -1)
+            if (showCommand > -1)
             {
                 try
                 {
                     // Success is counted only when ShowWindow returns 1, so a window that was
                     // hidden before the call reports false.
-                    result = (Win32.ShowWindow((int)process.MainWindowHandle, maximize) == 1);
+                    result = (Win32.ShowWindow(process.MainWindowHandle, showCommand) == 1);
                 }
                 catch (Exception ee)
                 {

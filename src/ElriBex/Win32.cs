@@ -19,7 +19,7 @@ namespace ElriBex
         internal static extern int GetWindowLong(IntPtr hWnd, int nIndex);
 
         [DllImport("user32.dll")]
-        internal static extern int ShowWindow(int hWnd, int nCmdShow);
+        internal static extern int ShowWindow(IntPtr hWnd, int nCmdShow);
 
         [DllImport("user32.dll")]
         internal static extern bool SetForegroundWindow(IntPtr hWnd);
@@ -61,6 +61,6 @@ namespace ElriBex
         }
 
         [DllImport("user32.dll")]
-        internal static extern void mouse_event(uint dwFlags, int dx, int dy, uint dwData, UIntPtr dwExtraInfo);
+        internal static extern void mouse_event(MOUSEEVENTF dwFlags, int dx, int dy, uint dwData, UIntPtr dwExtraInfo);
     }
 }
