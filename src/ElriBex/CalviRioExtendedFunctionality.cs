@@ -132,21 +132,21 @@ namespace ElriBex
             {   return false;
             }
 
-            Type tv = value.GetType();
+            Type valueType = value.GetType();
 
             // A boxed bool returns here, so the bool? branch below is only reached for other
             // types, and a boxed nullable arrives as plain bool anyway.
-            if (tv == typeof(bool))
+            if (valueType == typeof(bool))
             {
                 result = bool.Parse(value.ToString());
                 return true;
             }
 
-            if (tv == typeof(bool) || tv == typeof(bool?))
+            if (valueType == typeof(bool) || valueType == typeof(bool?))
             {   return (bool)value;
             }
 
-            if (!CheckValueTypeForConversion(tv, typeof(bool)))
+            if (!CheckValueTypeForConversion(valueType, typeof(bool)))
             {   return false;
             }
 
@@ -163,8 +163,8 @@ namespace ElriBex
 
                 // "1" means true and "0" false; other numbers fall through to bool.Parse, which
                 // throws and returns false.
-                if (valueString.ToUpperInvariant() == "1")
-                {                    result = true;
+                if (valueString == "1")
+                {   result = true;
                     return true;
                 }
 
@@ -203,11 +203,9 @@ namespace ElriBex
 
             try
             {
-                DateTime tempResult;
                 // The invariant culture comes first so a fixed format such as "2020-01-31" reads
                 // the same on every machine.
-                tempResult = Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
-                result = tempResult;
+                result = Convert.ToDateTime(value, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -221,9 +219,7 @@ namespace ElriBex
 
             try
             {
-                DateTime tempResult;
-                tempResult = Convert.ToDateTime(value, System.Globalization.CultureInfo.CurrentCulture);
-                result = tempResult;
+                result = Convert.ToDateTime(value, CultureInfo.CurrentCulture);
             }
             catch (Exception ex)
             {
@@ -257,7 +253,7 @@ namespace ElriBex
 
             // Be aggressive...
             if (valueString.Contains(" "))
-            {   valueString = valueString.Substring(0, valueString.IndexOf(" ") + (" ").Length);
+            {   valueString = valueString.Substring(0, valueString.IndexOf(" ") + " ".Length);
             }
 
             string[] delimedValues = null;
@@ -272,7 +268,7 @@ namespace ElriBex
                 {
                     SquirrelsCommonLogger.WriteLine("   Date contains " + delim, SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Verbose);
 
-                    delimedValues = valueString.Split(delim.ToCharArray()[0]);
+                    delimedValues = valueString.Split(delim[0]);
                 }
             }
 
@@ -293,11 +289,9 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
                         // These calls use the current culture, so which order succeeds first
                         // depends on the machine's date settings.
-                        tempResult = Convert.ToDateTime(v2 + delim + v1 + delim + v3);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v2 + delim + v1 + delim + v3);
                     }
                     catch (Exception ex1)
                     {
@@ -311,9 +305,7 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
-                        tempResult = Convert.ToDateTime(v1 + delim + v2 + delim + v3);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v1 + delim + v2 + delim + v3);
                     }
                     catch (Exception ex1)
                     {
@@ -327,9 +319,7 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
-                        tempResult = Convert.ToDateTime(v3 + delim + v2 + delim + v1);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v3 + delim + v2 + delim + v1);
                     }
                     catch (Exception ex1)
                     {
@@ -343,9 +333,7 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
-                        tempResult = Convert.ToDateTime(v3 + delim + v1 + delim + v2);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v3 + delim + v1 + delim + v2);
                     }
                     catch (Exception ex1)
                     {
@@ -359,9 +347,7 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
-                        tempResult = Convert.ToDateTime(v1 + delim + v3 + delim + v2);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v1 + delim + v3 + delim + v2);
                     }
                     catch (Exception ex1)
                     {
@@ -375,9 +361,7 @@ namespace ElriBex
 
                     try
                     {
-                        DateTime tempResult;
-                        tempResult = Convert.ToDateTime(v2 + delim + v3 + delim + v1);
-                        result = tempResult;
+                        result = Convert.ToDateTime(v2 + delim + v3 + delim + v1);
                     }
                     catch (Exception ex1)
                     {
@@ -463,15 +447,14 @@ namespace ElriBex
 
             try
             {
-                int tempResult = int.MinValue;
-                int nanResult = tempResult;
+                int tempResult;
 
-                if (int.TryParse(value.ToString(), out tempResult))
+                if (int.TryParse(valueString, out tempResult))
                 {
                     // int.MinValue is only kept when the text prints back exactly the same way.
-                    if (tempResult == nanResult)
+                    if (tempResult == int.MinValue)
                     {
-                        if (tempResult.ToString() == value.ToString())
+                        if (tempResult.ToString() == valueString)
                         {   result = tempResult;
                         }
                     }
@@ -540,7 +523,7 @@ namespace ElriBex
                 {   return false;
                 }
 
-                if (!double.TryParse(margins[0].Trim(), out left) || double.IsNaN(left))
+                if (!double.TryParse(margins[0], out left) || double.IsNaN(left))
                 {   return false;
                 }
 
@@ -615,14 +598,13 @@ namespace ElriBex
 
             try
             {
-                int tempResult = int.MinValue;
-                int nanResult = tempResult;
+                int tempResult;
 
-                if (int.TryParse(value.ToString(), out tempResult))
+                if (int.TryParse(valueString, out tempResult))
                 {
-                    if (tempResult == nanResult)
+                    if (tempResult == int.MinValue)
                     {
-                        if (tempResult.ToString() == value.ToString())
+                        if (tempResult.ToString() == valueString)
                         {   result = tempResult;
                         }
                     }
