@@ -118,7 +118,7 @@ namespace ElriBex
             {
                 foreach (String sub in key.GetSubKeyNames())
                 {
-                    Dictionary<String, Object> subdict = new Dictionary<String, Object>(); ;
+                    Dictionary<String, Object> subdict = new Dictionary<String, Object>();
                     try
                     {
                         using (RegistryKey keysub = key.OpenSubKey(sub))
@@ -134,7 +134,7 @@ namespace ElriBex
                     {
                         // NOTE - the registry allows one name to be placed in many different folders separated by sub dirs
                         //     quick and dirty fix, not graceful at all
-                        if (dict.ContainsKey(sub) == false) // already contains the regsiration
+                        if (dict.ContainsKey(sub) == false) // already contains the registration
                             dict.Add(sub, subdict);
                     }
                 }
@@ -148,7 +148,7 @@ namespace ElriBex
                         Object value = key.GetValue(valueName);
                         // NOTE - the registry allows one name to be placed in many different folders separated by sub dirs
                         //     quick and dirty fix, not graceful at all
-                        if (value != null && dict.ContainsKey(valueName) == false) // already contains the regsiration
+                        if (value != null && dict.ContainsKey(valueName) == false) // already contains the registration
                             dict.Add(valueName, value);
                     }
                     catch (Exception ee)
@@ -265,25 +265,25 @@ namespace ElriBex
             else if (rootDirectory == RegistryRootKeys.HKEY_LOCAL_MACHINE)
                 regKey = Registry.LocalMachine;
 
-            // attempt to create the dictionary if we need to
+            // attempt to create the key if we need to
             if (createDir)
             {
-                bool needsCreate = false;
+                bool subKeyExists = false;
                 try
                 {
                     using (RegistryKey sub = regKey.OpenSubKey(subDirectory))
                     {
                         if (sub != null)
-                            needsCreate = true;
+                            subKeyExists = true;
                     }
                 }
                 catch
                 {
                     ;
                 }
-                // When needsCreate is false, CreateSubKey is called; it also opens a key that
+                // When subKeyExists is false, CreateSubKey is called; it also opens a key that
                 // already exists.
-                if (needsCreate == false)
+                if (subKeyExists == false)
                 {
                     try
                     {
@@ -348,20 +348,20 @@ namespace ElriBex
 
             // The key is opened writable, which DeleteValue needs. A missing subkey or value ends
             // in the catch and returns false.
-            RegistryKey RK = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subDirectory, true);
+            RegistryKey subKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subDirectory, true);
             try
             {
-                RK.DeleteValue(key);
+                subKey.DeleteValue(key);
             }
             catch (Exception ee)
             {
-                SquirrelsCommonLogger.WriteLine("Unable to delete from registry (" + (RK != null ? RK.ToString() : subDirectory) + "). Exception: " + ee.Message, SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Production);
+                SquirrelsCommonLogger.WriteLine("Unable to delete from registry (" + (subKey != null ? subKey.ToString() : subDirectory) + "). Exception: " + ee.Message, SquirrelsCommonLogger.SquirrelsCommonLoggingLevel.Production);
                 return false;
             }
             finally
             {
-                if (RK != null)
-                    RK.Close();
+                if (subKey != null)
+                    subKey.Close();
             }
             return true;
         }
