@@ -54,8 +54,7 @@ namespace ElriBex
         public static int GetIconId(System.Windows.Forms.NotifyIcon notifyIcon)
         {
             FieldInfo fi = notifyIcon.GetType().GetField("id", BindingFlags.NonPublic | BindingFlags.Instance);
-            int iconId = (int)fi.GetValue(notifyIcon);
-            return iconId;
+            return (int)fi.GetValue(notifyIcon);
         }
 
         /// <summary>
@@ -66,8 +65,7 @@ namespace ElriBex
         {
             FieldInfo fi = notifyIcon.GetType().GetField("window", BindingFlags.NonPublic | BindingFlags.Instance);
             NativeWindow window = (NativeWindow)fi.GetValue(notifyIcon);
-            IntPtr iconHandler = window.Handle;
-            return iconHandler;
+            return window.Handle;
         }
 
         /// <summary>
@@ -82,7 +80,7 @@ namespace ElriBex
 
             // GetHbitmap creates a GDI bitmap that the caller owns. Once WPF has copied it, it is
             // released with DeleteObject so the GDI handle is freed.
-            IntPtr hBitmap = bitmap.GetHbitmap();        
+            IntPtr hBitmap = bitmap.GetHbitmap();
             ImageSource wpfBitmap = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                           hBitmap,
                           IntPtr.Zero,

@@ -75,7 +75,7 @@ namespace ElriBex
 
             // The WinForms screen list is used here, and its working areas are device pixels while
             // WPF window sizes are device-independent units, so they agree only at 96 DPI.
-            foreach (var screen in System.Windows.Forms.Screen.AllScreens.ToList<System.Windows.Forms.Screen>())
+            foreach (var screen in System.Windows.Forms.Screen.AllScreens)
             {
                 System.Drawing.Rectangle wa = screen.WorkingArea;
 
