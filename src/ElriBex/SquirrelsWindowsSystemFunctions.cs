@@ -529,8 +529,8 @@ namespace ElriBex
             }
 
             bool activate = false; // activate and ensure it's in the foreground
-            // -1 means no ShowWindow call. Only one of activate and showCommand is set for any update
-            // value.
+            // -1 means no ShowWindow call. Only one of activate and showCommand is set for any
+            // update value.
             int showCommand = -1; // show command for the window (maximize or restore)
             switch (update)
             {
